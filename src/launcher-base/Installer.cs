@@ -20,7 +20,7 @@ namespace MeldaLin
         public static bool Run(Config cfg, string self)
         {
             string windows = Environment.GetFolderPath(Environment.SpecialFolder.Windows);
-            string drive = Path.GetPathRoot(windows);
+            string drive = Path.GetPathRoot(windows.Length > 0 ? windows : self);
             string suggested = Path.Combine(drive, "Games\\" + Safe(cfg.Name));
             DialogResult ask = MessageBox.Show(
                 "Install " + cfg.Name + " to\n\n" + suggested + "\n\n" +
